@@ -1,0 +1,219 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using System.ComponentModel;
+using System.Windows.Threading;
+
+namespace client
+{
+    /// <summary>
+    /// DeviceScreenSaverControl.xaml 的交互逻辑
+    /// </summary>
+    public partial class DeviceScreenSaverControl : UserControl
+    {
+        bool SetSuccess = false;
+
+        byte ScreenSaverMode;
+        byte backgroundIndex;
+
+        readonly BackgroundWorker backgroundWorker = new BackgroundWorker();
+        
+        public DeviceScreenSaverControl()
+        {
+            InitializeComponent();
+
+            this.Loaded += DeviceScreenSaverControl_Loaded;
+
+            backgroundWorker.DoWork += backgroundWorker_DoWork;
+            backgroundWorker.RunWorkerCompleted += backgroundWorker_RunWorkerCompleted;
+        }
+
+        private void ResetRadioButtons()
+        {
+            // Mode 0 is the clock; any other value is treated as background mode.
+            if (SoltezaDeviceColorScreenPictures.Current.screenSaverMode == 0)
+            {
+                RadioButton_Clock.IsChecked = true;
+            }
+            else
+            {
+                RadioButton_Background.IsChecked = true;
+                for (var i = 0; i < WrapPanel_Thumbs.Children.Count; i++)
+                {
+                    var curbutton = WrapPanel_Thumbs.Children[i] as RadioButton;
+                    // backgroundOrder is 1-based while the thumbs are indexed from 0. Because
+                    // thumbs with no data are skipped, a panel index only matches an order when
+                    // every earlier slot has a thumb.
+                    if (SoltezaDeviceColorScreenPictures.Current.backgroundOrder - 1 == i)
+                    {
+                        curbutton.IsChecked = true;
+                    }
+                }
+            }
+        }
+
+        private void DeviceScreenSaverControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            backgroundIndex = SoltezaDeviceColorScreenPictures.Current.backgroundOrder;
+            // Clamps to the 1..9 range so the index into the thumb panel stays valid; out-of-range
+            // stored values fall back to the first background.
+            backgroundIndex = (backgroundIndex < 1 || backgroundIndex > 9) ? (byte)1 : backgroundIndex;
+            ResetRadioButtons();
+            // Apply and Cancel stay hidden until the user changes the selection, since checking
+            // the radio buttons during load shows them.
+            WrapPanel_Control.Visibility = Visibility.Hidden;
+            for (var i = 0; i < 9; i++)
+            {
+                var ThumbData = SoltezaDeviceColorScreenPictures.Current.ThumbDataArray[i];
+                if (ThumbData != null)
+                {
+                    var bmp = ImageHelper.RawDataToBitmap(64, 64, System.Drawing.Imaging.PixelFormat.Format24bppRgb, ThumbData);
+                    var radiobutton = new RadioButton
+                    {
+                        Content = new Image
+                        {
+                            Source = ImageHelper.BitmapToBitmapImage(bmp)
+                        },
+                        GroupName = "RadioGroupThumb",
+                        Style = (Style)FindResource("RadioButtonThumb"),
+                        Name = "Thumb_" + (i + 1)
+                    };
+                    // Lays out three thumbs per row: no left gap on the first column and no top
+                    // gap on the first row, with 13 px elsewhere.
+                    var m = i % 3;
+                    var marginThickness = new Thickness();
+                    if (m == 0)
+                    {
+                        if (i > 0)
+                            marginThickness = new Thickness(0, 13, 0, 0);
+                        else
+                            marginThickness = new Thickness(0);
+                    }
+                    else
+                    {
+                        if (i > 2)
+                            marginThickness = new Thickness(13, 13, 0, 0);
+                        else
+                            marginThickness = new Thickness(13, 0, 0, 0);
+                    }
+                    radiobutton.Margin = marginThickness;
+                    if (SoltezaDeviceColorScreenPictures.Current.screenSaverMode == 1
+                        && SoltezaDeviceColorScreenPictures.Current.backgroundOrder == i + 1)
+                    {
+                        radiobutton.IsChecked = true;
+                    }
+
+                    // Attached after IsChecked is set so the initial selection does not raise the
+                    // handler.
+                    radiobutton.Checked += RadioButton_Thumb_Checked;
+
+                    WrapPanel_Thumbs.Children.Add(radiobutton);
+                }
+            }
+        }
+
+        private void Button_Apply_Click(object sender, RoutedEventArgs e)
+        {
+            SetSuccess = false;
+            // Device communication runs off the UI thread; pressing Apply again while it runs
+            // makes RunWorkerAsync throw.
+            backgroundWorker.RunWorkerAsync();
+        }
+
+        private void RadioButton_Clock_Checked(object sender, RoutedEventArgs e)
+        {
+            WrapPanel_Control.Visibility = Visibility.Visible;
+            ScreenSaverMode = 0;
+            for (var i = 0; i < WrapPanel_Thumbs.Children.Count; i++)
+            {
+                var curbutton = WrapPanel_Thumbs.Children[i] as RadioButton;
+                curbutton.IsChecked = false;
+            }
+        }
+
+        private void RadioButton_Thumb_Checked(object sender, RoutedEventArgs e)
+        {
+            var radio = sender as RadioButton;
+            WrapPanel_Control.Visibility = Visibility.Visible;
+            ScreenSaverMode = 1;
+            var tmp_str_list = radio.Name.Split('_');
+            backgroundIndex = byte.Parse(tmp_str_list[1]);
+            // Keeps the mode radio in step so the clock option is unchecked within its group.
+            RadioButton_Background.IsChecked = true;
+        }
+
+        void backgroundWorker_DoWork(object sender, DoWorkEventArgs e)
+        {
+            // Runs on the worker thread; the result is read back only in RunWorkerCompleted on the
+            // UI thread.
+            SetSuccess = SoltezaDeviceColorScreen.CurrentDevice.SetScreenSaver(ScreenSaverMode, backgroundIndex);
+        }
+
+        void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            WrapPanel_Control.Visibility = Visibility.Hidden;
+
+            // The stored settings change only when the device accepts the setting, so Cancel can
+            // still restore the last applied state.
+            if (SetSuccess)
+            {
+                SoltezaDeviceColorScreenPictures.Current.screenSaverMode = ScreenSaverMode;
+                SoltezaDeviceColorScreenPictures.Current.backgroundOrder = backgroundIndex;
+                MessageWindow.Show((string)this.FindResource("Message_Success"));
+            }
+            else
+            {
+                MessageWindow.Show((string)this.FindResource("Message_Fail"));
+            }
+        }
+
+        private void Button_Cancel_Click(object sender, RoutedEventArgs e)
+        {
+            ResetRadioButtons();
+            WrapPanel_Control.Visibility = Visibility.Hidden;
+        }
+
+        private void RadioButton_Background_Checked(object sender, RoutedEventArgs e)
+        {
+            // Skipped while hidden so the load-time reset does not select a thumb and reveal Apply
+            // and Cancel.
+            if (this.IsVisible)
+            {
+                // Assumes every slot up to backgroundIndex has a thumb, since the panel holds only
+                // thumbs with data.
+                var target_radio = WrapPanel_Thumbs.Children[backgroundIndex - 1] as RadioButton;
+                target_radio.IsChecked = true;
+            }
+        }
+
+        private void UserControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            var new_value = (bool)e.NewValue;
+            if (this.IsVisible)
+            {
+                for (var i = 0; i < SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList.Count; i++)
+                {
+                    var shadow = SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i];
+
+                    if (shadow != null)
+                    {
+                        // Entries pair with panel positions by index, so a skipped thumb shifts
+                        // which button gets the refreshed image.
+                        var curbutton = WrapPanel_Thumbs.Children[i] as RadioButton;
+
+                        var bitmap = new BitmapImage();
+                        bitmap.BeginInit();
+                        bitmap.UriSource = new Uri(SourcePaths.Current.BaseDirectory + shadow.ThumbPath, UriKind.RelativeOrAbsolute);
+                        bitmap.EndInit();
+                        curbutton.Content = new Image
+                        {
+                            Source = bitmap
+                        };
+                    }
+                }
+            }
+        }
+    }
+}
