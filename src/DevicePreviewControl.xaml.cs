@@ -14,7 +14,7 @@ namespace client {
 			}
 			else
 			{
-				picUri = "http://" + ProductList.CurrentProduct.PictureUrl;
+				picUri = ProductList.CurrentProduct.PictureUrl;
 			}
 
 

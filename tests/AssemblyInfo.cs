@@ -1,0 +1,4 @@
+using Xunit;
+
+// The classes under test keep static state (singletons, files in the base directory).
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
