@@ -67,9 +67,10 @@ namespace client
 			int count = list.Count;
 			for (int i = 0; i < 9; i++)
 			{
-				// Pages are 1-based: page 2 fills slots 0..8 from list indices 9..17.
+				// Pages are 1-based: page 2 fills slots 0..8 from list indices 9..17. Page 0, which
+				// the windows ask for once no picture of the type is left, fills none.
 				int num = i + (page - 1) * 9;
-				if (num >= count)
+				if (num < 0 || num >= count)
 				{
 					// Slots are replaced by index, so the collection always keeps nine items.
 					pics[i] = null;

@@ -47,9 +47,17 @@ namespace client.Stubs
             int pictureLength = productID <= 0x3928 ? 240 * 240 * 3 : 240 * 320 * 3;
             for (int i = 0; i < SLOTS; i++)
             {
-                Pictures[i] = new byte[pictureLength];
-                Thumbs[i] = Enumerable.Range(0, THUMB_LENGTH).Select(b => (byte)((i + 1) * 25 + b % 3)).ToArray();
+                Pictures[i] = PlainColour(i, pictureLength);
+                Thumbs[i] = PlainColour(i, THUMB_LENGTH);
             }
+        }
+
+        /// <summary>
+        /// Every pixel of slot i in one colour of its own.
+        /// </summary>
+        private static byte[] PlainColour(int slot, int length)
+        {
+            return Enumerable.Range(0, length).Select(b => (byte)((slot + 1) * 25 + b % 3)).ToArray();
         }
 
         public override int VendorID => 0x0793;

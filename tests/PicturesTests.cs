@@ -65,6 +65,12 @@ namespace client.Tests
             currPictures.SelectPage(3);
             Assert.Equal(new long[] { 18, 19 }, currPictures.Pics.Take(2).Select(p => p.ID));
             Assert.All(currPictures.Pics.Skip(2), Assert.Null);
+
+            SoltezaDeviceColorScreen.CurrentDevice.CurrentDeviceType = DeviceType.COLOR_SCREEN_ONE_POINT_THREE;
+            SoltezaDeviceColorScreenPictures.Current.pictures.RemoveAll(p => p.Type == DeviceType.COLOR_SCREEN_ONE_POINT_THREE);
+            currPictures.RefreshTotal();
+            currPictures.SelectPage(currPictures.TotalPage);
+            Assert.All(currPictures.Pics, Assert.Null);
         }
 
         [Fact]
