@@ -46,8 +46,8 @@ namespace client
             // Source is set.
             InitialImage();
             // Zoom at which the longer side is shown at its own pixel count; a 960x480 picture
-            // gives 960 / 240 = 4.
-            double maximum = width >= height ? width * 1.0 / LENGTH : height * 1.0 / LENGTH;
+            // gives 960 / 240 = 4. A longer side under 240 stays at the slider's minimum of 1.
+            double maximum = Math.Max(1, width >= height ? width * 1.0 / LENGTH : height * 1.0 / LENGTH);
             Slider_Zoom.Maximum = maximum;
             // A tenth of the zoom range per small step; a maximum of 4 gives 0.3.
             Slider_Zoom.SmallChange = (maximum - 1) / 10;
@@ -88,9 +88,14 @@ namespace client
                 stream.Position = 0;
                 // The BMP round trip hands the render to System.Drawing, whose Clone converts it
                 // to 24-bit RGB.
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(stream);
-                System.Drawing.Rectangle bitmap24bppRGB = new System.Drawing.Rectangle(0, 0, LENGTH, LENGTH);
-                bitmap.Clone(bitmap24bppRGB, System.Drawing.Imaging.PixelFormat.Format24bppRgb).Save(path);
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(stream))
+                {
+                    System.Drawing.Rectangle bitmap24bppRGB = new System.Drawing.Rectangle(0, 0, LENGTH, LENGTH);
+                    using (System.Drawing.Bitmap clone = bitmap.Clone(bitmap24bppRGB, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+                    {
+                        clone.Save(path);
+                    }
+                }
             }
             // 显示最终图
             BitmapImage bitmapImage = new BitmapImage(new Uri(path, UriKind.Absolute));
@@ -118,9 +123,14 @@ namespace client
                 encoder.Frames.Add(BitmapFrame.Create(renderTargetBitmapThumb));
                 encoder.Save(stream);
                 stream.Position = 0;
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(stream);
-                System.Drawing.Rectangle bitmap24bppRGB = new System.Drawing.Rectangle(0, 0, THUMB_LENGTH, THUMB_LENGTH);
-                bitmap.Clone(bitmap24bppRGB, System.Drawing.Imaging.PixelFormat.Format24bppRgb).Save(thumbPath);
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(stream))
+                {
+                    System.Drawing.Rectangle bitmap24bppRGB = new System.Drawing.Rectangle(0, 0, THUMB_LENGTH, THUMB_LENGTH);
+                    using (System.Drawing.Bitmap clone = bitmap.Clone(bitmap24bppRGB, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+                    {
+                        clone.Save(thumbPath);
+                    }
+                }
             }
             // 添加到共享组件
             SoltezaDeviceColorScreenPictures.Current.AddPicture(picture);

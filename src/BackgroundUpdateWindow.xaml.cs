@@ -70,52 +70,64 @@ namespace client
             total = total * 2;
 
             SoltezaDeviceColorScreen.CurrentDevice.BeginUpdate();
-            for (int i = 0; i < picturelist.Count; i++)
+            try
             {
-                if (picturelist[i] != null)
+                for (int i = 0; i < picturelist.Count; i++)
                 {
-                    //主图
-                    byte[] rawData = ImageHelper.ImageToRawData(new Bitmap(SourcePaths.Current.BaseDirectory + picturelist[i].Path));
-
-                    // Slot number is list position plus one, so a null entry leaves its slot
-                    // number unused.
-                    if (!SoltezaDeviceColorScreen.CurrentDevice.UpdateImage(true, (byte)(i + 1), rawData))
+                    if (picturelist[i] != null)
                     {
-                        updateFail = true;
-                        //失败退出
-                        break;
+                        //主图
+                        byte[] rawData;
+                        using (Bitmap bitmap = new Bitmap(SourcePaths.Current.BaseDirectory + picturelist[i].Path))
+                        {
+                            rawData = ImageHelper.ImageToRawData(bitmap);
+                        }
+
+                        // Slot number is list position plus one, so a null entry leaves its slot
+                        // number unused.
+                        if (!SoltezaDeviceColorScreen.CurrentDevice.UpdateImage(true, (byte)(i + 1), rawData))
+                        {
+                            updateFail = true;
+                            //失败退出
+                            break;
+                        }
+
+                        index++;
+                        // Each picture adds two steps. With 3 pictures, total is 6 and the first main
+                        // image gives 16. The cast truncates, so 100 is reached only after the last
+                        // thumbnail.
+                        percent = (int)((double)index / total * 100);
+                        backgroundWorker.ReportProgress(percent);
+
+                        //缩略图
+                        using (Bitmap bitmap = new Bitmap(SourcePaths.Current.BaseDirectory + picturelist[i].ThumbPath))
+                        {
+                            rawData = ImageHelper.ImageToRawData(bitmap);
+                        }
+
+                        // A picture is recorded as completed only once both its main image and
+                        // thumbnail are accepted.
+                        if (!SoltezaDeviceColorScreen.CurrentDevice.UpdateThumb(true, (byte)(i + 1), rawData))
+                        {
+                            updateFail = true;
+                            //失败退出
+                            break;
+                        }
+
+                        //发送成功放入未保存完成队列统计
+                        SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i] = picturelist[i];
+
+                        index++;
+                        percent = (int)((double)index / total * 100);
+                        backgroundWorker.ReportProgress(percent);
                     }
-
-                    index++;
-                    // Each picture adds two steps. With 3 pictures, total is 6 and the first main
-                    // image gives 16. The cast truncates, so 100 is reached only after the last
-                    // thumbnail.
-                    percent = (int)((double)index / total * 100);
-                    backgroundWorker.ReportProgress(percent);
-
-                    //缩略图
-                    rawData = ImageHelper.ImageToRawData(new Bitmap(SourcePaths.Current.BaseDirectory + picturelist[i].ThumbPath));
-
-                    // A picture is recorded as completed only once both its main image and
-                    // thumbnail are accepted.
-                    if (!SoltezaDeviceColorScreen.CurrentDevice.UpdateThumb(true, (byte)(i + 1), rawData))
-                    {
-                        updateFail = true;
-                        //失败退出
-                        break;
-                    }
-
-                    //发送成功放入未保存完成队列统计
-                    SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i] = picturelist[i];
-
-                    index++;
-                    percent = (int)((double)index / total * 100);
-                    backgroundWorker.ReportProgress(percent);
                 }
             }
-            // Also reached after a rejected send breaks the loop, but not when an exception
-            // escapes.
-            SoltezaDeviceColorScreen.CurrentDevice.EndUpdate();
+            finally
+            {
+                // Reached after a rejected send breaks the loop, and when an exception escapes.
+                SoltezaDeviceColorScreen.CurrentDevice.EndUpdate();
+            }
         }
 
         /// <summary>

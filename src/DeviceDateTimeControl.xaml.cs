@@ -21,11 +21,15 @@ namespace client
         }
 
         /// <summary>
-        /// Clicking again while a send is still running throws, since the worker takes one job at a
-        /// time.
+        /// Clicking again while a send is still running is ignored, since the worker takes one job
+        /// at a time.
         /// </summary>
         private void Button_DateTime_Auto_Click(object sender, RoutedEventArgs e)
         {
+            if (backgroundWorker.IsBusy)
+            {
+                return;
+            }
             SetSuccess = false;
             backgroundWorker.RunWorkerAsync();
         }

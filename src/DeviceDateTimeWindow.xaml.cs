@@ -240,8 +240,11 @@ namespace client
             // The day list is kept within the month's length, so this constructor does not throw
             // for an out-of-range day.
             DateTime setDateTime = new DateTime(year, month, day, hour, minute, second);
-            // RunWorkerAsync throws InvalidOperationException if the worker is still busy from an
-            // earlier click.
+            // A click while the worker is still busy from an earlier click is ignored.
+            if (backgroundWorker.IsBusy)
+            {
+                return;
+            }
             backgroundWorker.RunWorkerAsync(setDateTime);
         }
 

@@ -106,6 +106,7 @@ namespace client {
 			if (openFileDialog.ShowDialog () == DialogResult.OK) {
 				UpdateRom (openFileDialog.FileName,true);
 			}
+			recoveryMode = false;
 		}
 
 		void UpdateWindow_Closed (object sender, System.EventArgs e) {
@@ -143,14 +144,19 @@ namespace client {
 			string deviceName;
 			byte sceenSaverMode;
 			byte backgroundOrder;
-			SoltezaDeviceColorScreen.CurrentDevice.RequestSysInfo (false, out version, out deviceName, out sceenSaverMode, out backgroundOrder);
-			SoltezaDeviceColorScreenPictures.Current.screenSaverMode = sceenSaverMode;
-			SoltezaDeviceColorScreenPictures.Current.backgroundOrder = backgroundOrder;
+			e.Result = SoltezaDeviceColorScreen.CurrentDevice.RequestSysInfo (false, out version, out deviceName, out sceenSaverMode, out backgroundOrder);
+			if ((bool)e.Result) {
+				SoltezaDeviceColorScreenPictures.Current.screenSaverMode = sceenSaverMode;
+				SoltezaDeviceColorScreenPictures.Current.backgroundOrder = backgroundOrder;
+			}
 		}
 
 		private void backgroundWorker_RunWorkerCompleted (object sender, RunWorkerCompletedEventArgs e) {
-			DeviceList.CurrentDevice.Version = version;
-			DeviceList.Current.Save ();
+			// A failed or thrown read keeps the stored version.
+			if (e.Error == null && (bool)e.Result) {
+				DeviceList.CurrentDevice.Version = version;
+				DeviceList.Current.Save ();
+			}
 			Label_Version.Content = GetVersionString (DeviceList.CurrentDevice.Version);
 			SetLastUpdatedString ();
 		}

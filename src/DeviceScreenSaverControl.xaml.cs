@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -30,6 +31,15 @@ namespace client
             backgroundWorker.RunWorkerCompleted += backgroundWorker_RunWorkerCompleted;
         }
 
+        /// <summary>
+        /// The thumb of a 1-based slot, found by its name "Thumb_N", since slots without data get
+        /// no thumb; null when the slot has none.
+        /// </summary>
+        private RadioButton FindThumb(int slot)
+        {
+            return WrapPanel_Thumbs.Children.OfType<RadioButton>().FirstOrDefault(r => r.Name == "Thumb_" + slot);
+        }
+
         private void ResetRadioButtons()
         {
             // Mode 0 is the clock; any other value is treated as background mode.
@@ -43,10 +53,9 @@ namespace client
                 for (var i = 0; i < WrapPanel_Thumbs.Children.Count; i++)
                 {
                     var curbutton = WrapPanel_Thumbs.Children[i] as RadioButton;
-                    // backgroundOrder is 1-based while the thumbs are indexed from 0. Because
-                    // thumbs with no data are skipped, a panel index only matches an order when
-                    // every earlier slot has a thumb.
-                    if (SoltezaDeviceColorScreenPictures.Current.backgroundOrder - 1 == i)
+                    // Thumbs with no data are skipped, so the slot is matched by name, not by
+                    // panel index.
+                    if (curbutton.Name == "Thumb_" + SoltezaDeviceColorScreenPictures.Current.backgroundOrder)
                     {
                         curbutton.IsChecked = true;
                     }
@@ -57,8 +66,8 @@ namespace client
         private void DeviceScreenSaverControl_Loaded(object sender, RoutedEventArgs e)
         {
             backgroundIndex = SoltezaDeviceColorScreenPictures.Current.backgroundOrder;
-            // Clamps to the 1..9 range so the index into the thumb panel stays valid; out-of-range
-            // stored values fall back to the first background.
+            // Clamps to the 1..9 range so the thumb lookup names a real slot; out-of-range stored
+            // values fall back to the first background.
             backgroundIndex = (backgroundIndex < 1 || backgroundIndex > 9) ? (byte)1 : backgroundIndex;
             ResetRadioButtons();
             // Apply and Cancel stay hidden until the user changes the selection, since checking
@@ -69,12 +78,16 @@ namespace client
                 var ThumbData = SoltezaDeviceColorScreenPictures.Current.ThumbDataArray[i];
                 if (ThumbData != null)
                 {
-                    var bmp = ImageHelper.RawDataToBitmap(64, 64, System.Drawing.Imaging.PixelFormat.Format24bppRgb, ThumbData);
+                    BitmapImage thumbImage;
+                    using (var bmp = ImageHelper.RawDataToBitmap(64, 64, System.Drawing.Imaging.PixelFormat.Format24bppRgb, ThumbData))
+                    {
+                        thumbImage = ImageHelper.BitmapToBitmapImage(bmp);
+                    }
                     var radiobutton = new RadioButton
                     {
                         Content = new Image
                         {
-                            Source = ImageHelper.BitmapToBitmapImage(bmp)
+                            Source = thumbImage
                         },
                         GroupName = "RadioGroupThumb",
                         Style = (Style)FindResource("RadioButtonThumb"),
@@ -116,9 +129,13 @@ namespace client
 
         private void Button_Apply_Click(object sender, RoutedEventArgs e)
         {
-            SetSuccess = false;
             // Device communication runs off the UI thread; pressing Apply again while it runs
-            // makes RunWorkerAsync throw.
+            // is ignored.
+            if (backgroundWorker.IsBusy)
+            {
+                return;
+            }
+            SetSuccess = false;
             backgroundWorker.RunWorkerAsync();
         }
 
@@ -181,10 +198,13 @@ namespace client
             // and Cancel.
             if (this.IsVisible)
             {
-                // Assumes every slot up to backgroundIndex has a thumb, since the panel holds only
-                // thumbs with data.
-                var target_radio = WrapPanel_Thumbs.Children[backgroundIndex - 1] as RadioButton;
-                target_radio.IsChecked = true;
+                // The panel holds only thumbs with data, and none yet while Loaded runs; with no
+                // thumb for the slot nothing is checked.
+                var target_radio = FindThumb(backgroundIndex);
+                if (target_radio != null)
+                {
+                    target_radio.IsChecked = true;
+                }
             }
         }
 
@@ -196,13 +216,11 @@ namespace client
                 for (var i = 0; i < SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList.Count; i++)
                 {
                     var shadow = SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i];
+                    // Entry i is slot i + 1; a slot that got no thumb on load is passed over.
+                    var curbutton = FindThumb(i + 1);
 
-                    if (shadow != null)
+                    if (shadow != null && curbutton != null)
                     {
-                        // Entries pair with panel positions by index, so a skipped thumb shifts
-                        // which button gets the refreshed image.
-                        var curbutton = WrapPanel_Thumbs.Children[i] as RadioButton;
-
                         var bitmap = new BitmapImage();
                         bitmap.BeginInit();
                         bitmap.UriSource = new Uri(SourcePaths.Current.BaseDirectory + shadow.ThumbPath, UriKind.RelativeOrAbsolute);

@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using System.Windows.Media.Imaging;
 using System;
+using System.Linq;
 
 namespace client
 {
@@ -28,6 +29,15 @@ namespace client
             backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backgroundWorker_RunWorkerCompleted);
         }
 
+        /// <summary>
+        /// The thumb of a 1-based slot, found by its name "Thumb_N", since slots without data get
+        /// no thumb; null when the slot has none.
+        /// </summary>
+        private RadioButton FindThumb(int slot)
+        {
+            return WrapPanel_Thumbs.Children.OfType<RadioButton>().FirstOrDefault(r => r.Name == "Thumb_" + slot);
+        }
+
         private void ResetRadioButtons()
         {
             if (SoltezaDeviceColorScreenPictures.Current.screenSaverMode == 0)
@@ -42,8 +52,8 @@ namespace client
                 for (int i = 0; i < WrapPanel_Thumbs.Children.Count; i++)
                 {
                     RadioButton currRadioButton = WrapPanel_Thumbs.Children[i] as RadioButton;
-                    // backgroundOrder is 1-based while the loop index is 0-based.
-                    if (SoltezaDeviceColorScreenPictures.Current.backgroundOrder - 1 == i)
+                    // Matched by name, since an empty earlier slot shifts the loop index.
+                    if (currRadioButton.Name == "Thumb_" + SoltezaDeviceColorScreenPictures.Current.backgroundOrder)
                     {
                         currRadioButton.IsChecked = true;
                     }
@@ -69,10 +79,14 @@ namespace client
                 byte[] thumbData = SoltezaDeviceColorScreenPictures.Current.ThumbDataArray[i];
                 if (thumbData != null)
                 {
-                    System.Drawing.Bitmap bitmap = ImageHelper.RawDataToBitmap(64, 64, System.Drawing.Imaging.PixelFormat.Format24bppRgb, thumbData);
+                    BitmapImage thumbImage;
+                    using (System.Drawing.Bitmap bitmap = ImageHelper.RawDataToBitmap(64, 64, System.Drawing.Imaging.PixelFormat.Format24bppRgb, thumbData))
+                    {
+                        thumbImage = ImageHelper.BitmapToBitmapImage(bitmap);
+                    }
                     RadioButton rb = new RadioButton()
                     {
-                        Content = new Image() { Source = ImageHelper.BitmapToBitmapImage(bitmap) },
+                        Content = new Image() { Source = thumbImage },
                         GroupName = "RadioGroupThumb",
                         Style = (Style)FindResource("RadioButtonThumb"),
                         Name = "Thumb_" + (i + 1)
@@ -95,9 +109,13 @@ namespace client
 
         private void Button_Apply_Click(object sender, RoutedEventArgs e)
         {
-            SetSuccess = false;
-            // Calling this again while a previous send is still running throws, since a
+            // A click while a previous send is still running is ignored, since a
             // BackgroundWorker runs one job at a time.
+            if (backgroundWorker.IsBusy)
+            {
+                return;
+            }
+            SetSuccess = false;
             backgroundWorker.RunWorkerAsync();
         }
 
@@ -159,11 +177,15 @@ namespace client
 
         private void RadioButton_Background_Checked(object sender, RoutedEventArgs e)
         {
-            // Loaded sets this button before the control is shown, while WrapPanel_Thumbs may
-            // still be empty; the guard keeps the index lookup off until then.
+            // Loaded sets this button while WrapPanel_Thumbs is still empty, and a slot without
+            // data has no thumb; then no thumb is checked.
             if (this.IsVisible)
             {//必须加这句
-                (WrapPanel_Thumbs.Children[backgroundIndex - 1] as RadioButton).IsChecked = true;
+                RadioButton thumb = FindThumb(backgroundIndex);
+                if (thumb != null)
+                {
+                    thumb.IsChecked = true;
+                }
             }
         }
 
@@ -172,13 +194,13 @@ namespace client
             bool actualValue = (bool)e.NewValue;
             if (this.IsVisible)
             {
-                // Each non-null entry refreshes the button at the same position, matching slots to
-                // buttons only when all earlier thumbs were created.
+                // Each non-null entry refreshes the button of its slot i + 1, if that slot got one
+                // on load.
                 for (int i = 0; i < SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList.Count; i++)
                 {
-                    if (SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i] != null)
+                    RadioButton currRB = FindThumb(i + 1);
+                    if (SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i] != null && currRB != null)
                     {
-                        RadioButton currRB = WrapPanel_Thumbs.Children[i] as RadioButton;
                         //每次显示时重新加载最近一次上传完成的缩略图
                         BitmapImage temp = new BitmapImage();
                         temp.BeginInit();

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -39,8 +40,17 @@ namespace client
         }
 
         /// <summary>
+        /// The thumb of a 1-based slot, found by its name "Thumb_N", since slots without data get
+        /// no thumb; null when the slot has none.
+        /// </summary>
+        private RadioButton FindThumb(int slot)
+        {
+            return WrapPanel_Thumbs.Children.OfType<RadioButton>().FirstOrDefault(r => r.Name == "Thumb_" + slot);
+        }
+
+        /// <summary>
         /// Restores the selection to the last mode and background confirmed by the device; a
-        /// thumbnail is checked when its position equals backgroundOrder - 1.
+        /// thumbnail is checked when its name carries backgroundOrder.
         /// </summary>
         private void ResetRadioButtons()
         {
@@ -54,7 +64,7 @@ namespace client
                 for (int i = 0; i < WrapPanel_Thumbs.Children.Count; i++)
                 {
                     RadioButton radioButton = WrapPanel_Thumbs.Children[i] as RadioButton;
-                    if ((SoltezaDeviceColorScreenPictures.Current.backgroundOrder - 1) == i)
+                    if (radioButton.Name == "Thumb_" + SoltezaDeviceColorScreenPictures.Current.backgroundOrder)
                     {
                         radioButton.IsChecked = true;
                     }
@@ -66,8 +76,8 @@ namespace client
         {
             backgroundIndex = SoltezaDeviceColorScreenPictures.Current.backgroundOrder;
 
-            // An out-of-range stored order falls back to the first background, so later lookups at
-            // backgroundIndex - 1 stay within the nine slots.
+            // An out-of-range stored order falls back to the first background, so later lookups of
+            // backgroundIndex stay within the nine slots.
             if (backgroundIndex < 1 || backgroundIndex > 9)
             {
                 backgroundIndex = 1;
@@ -85,8 +95,11 @@ namespace client
                 if (thumbData != null)
                 {
                     // Each thumbnail is raw 64x64 24-bit RGB data.
-                    System.Drawing.Bitmap BMP = ImageHelper.RawDataToBitmap(64, 64, System.Drawing.Imaging.PixelFormat.Format24bppRgb, thumbData);
-                    BitmapImage BMI = ImageHelper.BitmapToBitmapImage(BMP);
+                    BitmapImage BMI;
+                    using (System.Drawing.Bitmap BMP = ImageHelper.RawDataToBitmap(64, 64, System.Drawing.Imaging.PixelFormat.Format24bppRgb, thumbData))
+                    {
+                        BMI = ImageHelper.BitmapToBitmapImage(BMP);
+                    }
 
                     RadioButton radioButton = new RadioButton();
                     radioButton.Content = new System.Windows.Controls.Image { Source = BMI };
@@ -135,9 +148,13 @@ namespace client
 
         private void Button_Apply_Click(object sender, RoutedEventArgs e)
         {
-            SetSuccess = false;
             // The device call runs off the UI thread; the Apply and Cancel panel is hidden again
-            // when the work completes.
+            // when the work completes, and a click before then is ignored.
+            if (backgroundWorker.IsBusy)
+            {
+                return;
+            }
+            SetSuccess = false;
             backgroundWorker.RunWorkerAsync();
         }
 
@@ -200,11 +217,14 @@ namespace client
         private void RadioButton_Background_Checked(object sender, RoutedEventArgs e)
         {
             // The visibility check keeps initial loading from selecting a thumbnail that is not
-            // shown yet. The thumbnail is found by position at backgroundIndex - 1.
+            // shown yet. The thumbnail is found by its slot's name; with none, nothing is checked.
             if (this.IsVisible == true)
             {
-                RadioButton radioButton = WrapPanel_Thumbs.Children[backgroundIndex - 1] as RadioButton;
-                radioButton.IsChecked = true;
+                RadioButton radioButton = FindThumb(backgroundIndex);
+                if (radioButton != null)
+                {
+                    radioButton.IsChecked = true;
+                }
             }
         }
 
@@ -216,9 +236,10 @@ namespace client
             {
                 for (int i = 0; i < SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList.Count; i++)
                 {
-                    if (SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i] != null)
+                    // Entry i is slot i + 1; a slot that got no thumbnail on load is passed over.
+                    RadioButton radioButton = FindThumb(i + 1);
+                    if (SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i] != null && radioButton != null)
                     {
-                        RadioButton radioButton = WrapPanel_Thumbs.Children[i] as RadioButton;
                         BitmapImage BMI = new BitmapImage();
                         BMI.BeginInit();
                         BMI.UriSource = new Uri(SourcePaths.Current.BaseDirectory + SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i].ThumbPath, UriKind.RelativeOrAbsolute);

@@ -46,6 +46,7 @@ namespace client
             else
             {
                 this.syncSuccess = false;
+                SoltezaDeviceColorScreen.CurrentDevice.EndUpdate();
                 return;
             }
 
@@ -58,6 +59,7 @@ namespace client
                 if (SoltezaDeviceColorScreenPictures.Current.ThumbDataArray[i - 1] == null)
                 {
                     this.syncSuccess = false;
+                    SoltezaDeviceColorScreen.CurrentDevice.EndUpdate();
                     return;
                 }
                 else

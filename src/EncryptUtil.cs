@@ -12,6 +12,12 @@ namespace client
 
         private static readonly RandomNumberGenerator random = RandomNumberGenerator.Create();
 
+        /// <summary>
+        /// ISO-8859-1 turns each encrypted byte into one char and back, so the string form keeps
+        /// every byte of the file form.
+        /// </summary>
+        private static readonly Encoding latin1 = Encoding.GetEncoding(28591);
+
         #region 字串亂數
 
         private static string RandomString(int size)
@@ -96,7 +102,7 @@ namespace client
 
         public static string EncryptJSONString(string data)
         {
-            return Encoding.UTF8.GetString(EncryptJSONStringToBytes(data));
+            return latin1.GetString(EncryptJSONStringToBytes(data));
         }
 
         public static string DecryptJSONStringFromBytes(byte[] data)
@@ -107,7 +113,7 @@ namespace client
 
         public static string DecryptJSONString(string data)
         {
-            return DecryptJSONStringFromBytes(Encoding.UTF8.GetBytes(data));
+            return DecryptJSONStringFromBytes(latin1.GetBytes(data));
         }
         #endregion
 

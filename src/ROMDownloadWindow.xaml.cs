@@ -48,7 +48,7 @@ namespace client
             this.ProgressBar_Download.Value = (int)(p2 / p3 * 100);
         }
 
-        private static string PROTOCOL = "http://";
+        private static string PROTOCOL = "https://";
 
         /// <summary>
         /// 文件下载完成之后事件
@@ -61,6 +61,7 @@ namespace client
             {
                 File.Delete(this.fileName);
                 this.Close();
+                return;
             }
 
             if (e.Error != null)

@@ -47,6 +47,8 @@ namespace client
             {
                 max = imgHeight / HEIGHT;
             }
+            // A picture smaller than the canvas gives 0; the ceiling stays at the slider's minimum.
+            max = Math.Max(max, 1);
             this.Slider_Zoom.Maximum = max;
             this.Slider_Zoom.SmallChange = (max - 1) / 10;
             this.Image_Source.Source = bitmapImage;
@@ -85,9 +87,14 @@ namespace client
                 bigMs.Position = 0;
                 // The BMP round trip through System.Drawing lets Clone convert to Format24bppRgb,
                 // which drops the alpha channel of the WPF render before the file is written.
-                System.Drawing.Bitmap bit = new System.Drawing.Bitmap(bigMs);
-                System.Drawing.Rectangle holeRectangle = new System.Drawing.Rectangle(0, 0, WIDTH, HEIGHT);
-                bit.Clone(holeRectangle, System.Drawing.Imaging.PixelFormat.Format24bppRgb).Save(filePath);
+                using (System.Drawing.Bitmap bit = new System.Drawing.Bitmap(bigMs))
+                {
+                    System.Drawing.Rectangle holeRectangle = new System.Drawing.Rectangle(0, 0, WIDTH, HEIGHT);
+                    using (System.Drawing.Bitmap clone = bit.Clone(holeRectangle, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+                    {
+                        clone.Save(filePath);
+                    }
+                }
             }
             // 将保存的图片设为图片源
             BitmapImage bi = new BitmapImage();
@@ -117,9 +124,14 @@ namespace client
                 thumbEncoder.Save(thumbMs);
                 // 写缩略图文件
                 thumbMs.Position = 0;
-                System.Drawing.Bitmap thumbBit = new System.Drawing.Bitmap(thumbMs);
-                System.Drawing.Rectangle thumbRectangle = new System.Drawing.Rectangle(0, 0, THUMB_WIDTH, THUMB_HEIGHT);
-                thumbBit.Clone(thumbRectangle, System.Drawing.Imaging.PixelFormat.Format24bppRgb).Save(thumbPath);
+                using (System.Drawing.Bitmap thumbBit = new System.Drawing.Bitmap(thumbMs))
+                {
+                    System.Drawing.Rectangle thumbRectangle = new System.Drawing.Rectangle(0, 0, THUMB_WIDTH, THUMB_HEIGHT);
+                    using (System.Drawing.Bitmap thumbClone = thumbBit.Clone(thumbRectangle, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+                    {
+                        thumbClone.Save(thumbPath);
+                    }
+                }
             }
             // The picture is registered only after both files are written. If a save throws,
             // nothing is added and the window stays open.

@@ -73,6 +73,9 @@ namespace client.Tests
             Assert.NotEqual(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(device)), File.ReadAllBytes(path));
             Device read = JsonFileUtil.ReadFromFile<Device>(path);
             Assert.Equal(JsonConvert.SerializeObject(device), JsonConvert.SerializeObject(read));
+
+            string json = JsonConvert.SerializeObject(device);
+            Assert.Equal(json, EncryptUtil.DecryptJSONString(EncryptUtil.EncryptJSONString(json)));
         }
 
         [Fact]
