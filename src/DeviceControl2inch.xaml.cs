@@ -1,4 +1,3 @@
-using client;
 using System.Windows;
 using System.Windows.Controls;
 

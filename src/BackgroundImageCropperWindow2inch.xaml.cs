@@ -15,7 +15,7 @@ using Size = System.Windows.Size;
 namespace client
 {
     /// <summary>
-    /// BackgroundImageCropperWindow.xaml 的交互逻辑
+    /// BackgroundImageCropperWindow2inch.xaml 的交互逻辑
     /// </summary>
     public partial class BackgroundImageCropperWindow2inch : Window
     {
