@@ -107,11 +107,11 @@ namespace client
             // 64 / 240 ≈ 0.267. Position and size shrink by the same factor, so a left of -120
             // becomes -32 and the crop lands in the top-left 64x64. This must follow the full-size
             // save, which renders the unscaled canvas.
-            double radio = THUMB_LENGTH * 1.0 / LENGTH;
-            Canvas.SetLeft(Image_Source, Canvas.GetLeft(Image_Source) * radio);
-            Canvas.SetTop(Image_Source, Canvas.GetTop(Image_Source) * radio);
-            Image_Source.Width *= radio;
-            Image_Source.Height *= radio;
+            double ratio = THUMB_LENGTH * 1.0 / LENGTH;
+            Canvas.SetLeft(Image_Source, Canvas.GetLeft(Image_Source) * ratio);
+            Canvas.SetTop(Image_Source, Canvas.GetTop(Image_Source) * ratio);
+            Image_Source.Width *= ratio;
+            Image_Source.Height *= ratio;
             // A fresh layout pass makes the render below use the scaled position and size.
             Canvas_Container.Measure(size);
             Canvas_Container.Arrange(new Rect(size));

@@ -89,8 +89,8 @@ namespace client
                 // which drops the alpha channel of the WPF render before the file is written.
                 using (System.Drawing.Bitmap bit = new System.Drawing.Bitmap(bigMs))
                 {
-                    System.Drawing.Rectangle holeRectangle = new System.Drawing.Rectangle(0, 0, WIDTH, HEIGHT);
-                    using (System.Drawing.Bitmap clone = bit.Clone(holeRectangle, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+                    System.Drawing.Rectangle wholeRectangle = new System.Drawing.Rectangle(0, 0, WIDTH, HEIGHT);
+                    using (System.Drawing.Bitmap clone = bit.Clone(wholeRectangle, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
                     {
                         clone.Save(filePath);
                     }

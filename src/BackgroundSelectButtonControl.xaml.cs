@@ -20,9 +20,9 @@ namespace client
         public int Index { get { return (int)GetValue(IndexProperty); } set { SetValue(IndexProperty, value); } }
 
         public static readonly DependencyProperty PicProperty = DependencyProperty.Register("Pic", typeof(Picture),
-            typeof(BackgroundSelectButtonControl), new PropertyMetadata(new PropertyChangedCallback(OnPicPropertyChanded)));
+            typeof(BackgroundSelectButtonControl), new PropertyMetadata(new PropertyChangedCallback(OnPicPropertyChanged)));
         public Picture Pic { get { return (Picture)GetValue(PicProperty); } set {  SetValue(PicProperty, value); } }
-        private static void OnPicPropertyChanded(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnPicPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             
             BackgroundSelectButtonControl sf = d as BackgroundSelectButtonControl;

@@ -226,8 +226,8 @@ namespace client
             Close();
         }
 
-        //Apple按钮
-        private void Button_Apple_Click(object sender, RoutedEventArgs e)
+        //Apply按钮
+        private void Button_Apply_Click(object sender, RoutedEventArgs e)
         {
             //获取选择值
             int year = ConvertComboBoxSelectedItemToInt(ComboBox_Year);

@@ -142,11 +142,11 @@ namespace client {
 
 		private void backgroundWorker_DoWork (object sender, DoWorkEventArgs e) {
 			string deviceName;
-			byte sceenSaverMode;
+			byte screenSaverMode;
 			byte backgroundOrder;
-			e.Result = SoltezaDeviceColorScreen.CurrentDevice.RequestSysInfo (false, out version, out deviceName, out sceenSaverMode, out backgroundOrder);
+			e.Result = SoltezaDeviceColorScreen.CurrentDevice.RequestSysInfo (false, out version, out deviceName, out screenSaverMode, out backgroundOrder);
 			if ((bool)e.Result) {
-				SoltezaDeviceColorScreenPictures.Current.screenSaverMode = sceenSaverMode;
+				SoltezaDeviceColorScreenPictures.Current.screenSaverMode = screenSaverMode;
 				SoltezaDeviceColorScreenPictures.Current.backgroundOrder = backgroundOrder;
 			}
 		}

@@ -12,7 +12,7 @@ namespace client
     public partial class EmbedWebBrowserControl : UserControl
     {
         // 依赖属性
-        public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source", typeof(string), typeof(EmbedWebBrowserControl), new PropertyMetadata("", OnSourcePropertyChanded));
+        public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source", typeof(string), typeof(EmbedWebBrowserControl), new PropertyMetadata("", OnSourcePropertyChanged));
 
         public string Source
         {
@@ -24,7 +24,7 @@ namespace client
         /// A file-time stamp is added as a query value so each new source is a distinct URL and the
         /// browser does not serve a cached copy.
         /// </summary>
-        private static void OnSourcePropertyChanded(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnSourcePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             // 给url加上时间戳，时间戳消除浏览器缓存
             (d as EmbedWebBrowserControl).WebBrowser_Contact.Source = new Uri(e.NewValue as string + "?_=" + DateTime.Now.ToFileTime());

@@ -13,7 +13,7 @@ namespace client
     {
         #region Text 依赖属性
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register(nameof(Text),
-                typeof(string), typeof(TextBlockLinkControl), new PropertyMetadata("", OnTextPropertyChanded));
+                typeof(string), typeof(TextBlockLinkControl), new PropertyMetadata("", OnTextPropertyChanged));
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
 
@@ -21,7 +21,7 @@ namespace client
         /// <summary>
         /// The default "" never raises this callback.
         /// </summary>
-        private static void OnTextPropertyChanded(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnTextPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             (d as TextBlockLinkControl).Label_Text.Content = (string)e.NewValue;
         }
@@ -29,7 +29,7 @@ namespace client
 
         #region Source 依赖属性
         public static readonly DependencyProperty SourceProperty = DependencyProperty.Register(nameof(Source),
-                typeof(string), typeof(TextBlockLinkControl), new PropertyMetadata("", OnSourcePropertyChanded));
+                typeof(string), typeof(TextBlockLinkControl), new PropertyMetadata("", OnSourcePropertyChanged));
 
         public string Source { get => (string)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
 
@@ -38,7 +38,7 @@ namespace client
         /// Runs only when Source changes, so the default "" never reaches new Uri. An empty,
         /// relative or null address throws here.
         /// </summary>
-        private static void OnSourcePropertyChanded(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnSourcePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             (d as TextBlockLinkControl).Hyperlink_Link.NavigateUri = new Uri((string)e.NewValue);
         }
