@@ -64,7 +64,7 @@ namespace client
             // would share both.
             long id = DateTime.Now.ToFileTime();
             string name = id.ToString();
-            Entities.Picture picture = new Entities.Picture()
+            Picture picture = new Picture()
             {
                 ID = id,
                 Type = DeviceType.COLOR_SCREEN_ONE_POINT_THREE,
@@ -90,8 +90,8 @@ namespace client
                 // to 24-bit RGB.
                 using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(stream))
                 {
-                    System.Drawing.Rectangle bitmap24bppRGB = new System.Drawing.Rectangle(0, 0, LENGTH, LENGTH);
-                    using (System.Drawing.Bitmap clone = bitmap.Clone(bitmap24bppRGB, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+                    System.Drawing.Rectangle rectangle = new System.Drawing.Rectangle(0, 0, LENGTH, LENGTH);
+                    using (System.Drawing.Bitmap clone = bitmap.Clone(rectangle, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
                     {
                         clone.Save(path);
                     }
@@ -125,8 +125,8 @@ namespace client
                 stream.Position = 0;
                 using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(stream))
                 {
-                    System.Drawing.Rectangle bitmap24bppRGB = new System.Drawing.Rectangle(0, 0, THUMB_LENGTH, THUMB_LENGTH);
-                    using (System.Drawing.Bitmap clone = bitmap.Clone(bitmap24bppRGB, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+                    System.Drawing.Rectangle rectangle = new System.Drawing.Rectangle(0, 0, THUMB_LENGTH, THUMB_LENGTH);
+                    using (System.Drawing.Bitmap clone = bitmap.Clone(rectangle, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
                     {
                         clone.Save(thumbPath);
                     }

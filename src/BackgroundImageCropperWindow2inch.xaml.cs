@@ -97,24 +97,24 @@ namespace client
                 }
             }
             // 将保存的图片设为图片源
-            BitmapImage bi = new BitmapImage();
-            bi.BeginInit();
-            bi.UriSource = new Uri(filePath, UriKind.Absolute);
-            bi.EndInit();
+            BitmapImage savedImage = new BitmapImage();
+            savedImage.BeginInit();
+            savedImage.UriSource = new Uri(filePath, UriKind.Absolute);
+            savedImage.EndInit();
             // The thumbnail is made from the saved 240×320 file, stretched with Fill into 64×64 at
             // the origin, so the 3:4 frame is squeezed into a square, not cropped.
-            this.Image_Source.Source = bi;
+            this.Image_Source.Source = savedImage;
             // 设置缩略图尺寸并渲染canvas到缩略图尺寸bitmap
-            Size s = new Size(THUMB_WIDTH, THUMB_HEIGHT);
+            Size thumbSize = new Size(THUMB_WIDTH, THUMB_HEIGHT);
             Image_Source.SetValue(Canvas.LeftProperty, 0.0);
             Image_Source.SetValue(Canvas.TopProperty, 0.0);
             this.Image_Source.Width = THUMB_WIDTH;
             this.Image_Source.Height = THUMB_HEIGHT;
             this.Image_Source.Stretch = Stretch.Fill;
             // 必须执行该行，否则将报错：Source parameter must be valid and nonNULL，并且会造成保存的缩略图底部缺少30个像素而导致缩略图白屏
-            this.Canvas_Container.Measure(s);
-            this.Canvas_Container.Arrange(new Rect(s));
-            RenderTargetBitmap thumbBitmap = new RenderTargetBitmap((int)s.Width, (int)s.Height, 96d, 96d, PixelFormats.Default);
+            this.Canvas_Container.Measure(thumbSize);
+            this.Canvas_Container.Arrange(new Rect(thumbSize));
+            RenderTargetBitmap thumbBitmap = new RenderTargetBitmap((int)thumbSize.Width, (int)thumbSize.Height, 96d, 96d, PixelFormats.Default);
             thumbBitmap.Render(this.Canvas_Container);
             using (MemoryStream thumbMs = new MemoryStream())
             {

@@ -25,7 +25,7 @@ namespace client
         private static void OnPicPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             
-            BackgroundSelectButtonControl sf = d as BackgroundSelectButtonControl;
+            BackgroundSelectButtonControl control = d as BackgroundSelectButtonControl;
             Picture pic = e.NewValue as Picture;
             if (pic != null)
             {
@@ -35,7 +35,7 @@ namespace client
                 bitmapImage.UriSource = new Uri(SourcePaths.Current.BaseDirectory + pic.ThumbPath, UriKind.RelativeOrAbsolute);
                 bitmapImage.EndInit();
 
-                sf.Image_Thumb.Source = bitmapImage;
+                control.Image_Thumb.Source = bitmapImage;
             }
         }
 

@@ -12,7 +12,7 @@ namespace client
     public partial class BackgroundSelectorWindow : Window
     {
         private CurrPictures currPictures;
-        private Entities.Picture temp;
+        private Picture originalPicture;
         private int index;
         private bool hadSelected = false;
         /// <summary>
@@ -30,7 +30,7 @@ namespace client
             currPictures = FindResource("currPictures") as CurrPictures;
             index = SoltezaDeviceColorScreenPictures.Current.CurrIndex;
             // The slot's picture at opening, put back by Cancel.
-            temp = SoltezaDeviceColorScreenPictures.Current.updateList[index];
+            originalPicture = SoltezaDeviceColorScreenPictures.Current.updateList[index];
             imageOpenFileDialog.Filter = "Image Files(*.png *.jpg *.bmp)|*.png;*.jpg;*.jpeg;*.bmp";
         }
         /// <summary>
@@ -158,7 +158,7 @@ namespace client
                 hadSelected = false;
             }
 
-            SoltezaDeviceColorScreenPictures.Current.updateList[index] = temp;
+            SoltezaDeviceColorScreenPictures.Current.updateList[index] = originalPicture;
 
             Close();
         }

@@ -58,10 +58,10 @@ namespace client
             SoltezaDeviceColorScreenPictures.Current.updateResult = false;
 
             //统计需要更新总数
-            List<Picture> picturelist = SoltezaDeviceColorScreenPictures.Current.updateList;
-            for (int i = 0; i < picturelist.Count; i++)
+            List<Picture> pictureList = SoltezaDeviceColorScreenPictures.Current.updateList;
+            for (int i = 0; i < pictureList.Count; i++)
             {
-                if (picturelist[i] != null)
+                if (pictureList[i] != null)
                 {
                     total++;
                 }
@@ -72,13 +72,13 @@ namespace client
             SoltezaDeviceColorScreen.CurrentDevice.BeginUpdate();
             try
             {
-                for (int i = 0; i < picturelist.Count; i++)
+                for (int i = 0; i < pictureList.Count; i++)
                 {
-                    if (picturelist[i] != null)
+                    if (pictureList[i] != null)
                     {
                         //主图
                         byte[] rawData;
-                        using (Bitmap bitmap = new Bitmap(SourcePaths.Current.BaseDirectory + picturelist[i].Path))
+                        using (Bitmap bitmap = new Bitmap(SourcePaths.Current.BaseDirectory + pictureList[i].Path))
                         {
                             rawData = ImageHelper.ImageToRawData(bitmap);
                         }
@@ -100,7 +100,7 @@ namespace client
                         backgroundWorker.ReportProgress(percent);
 
                         //缩略图
-                        using (Bitmap bitmap = new Bitmap(SourcePaths.Current.BaseDirectory + picturelist[i].ThumbPath))
+                        using (Bitmap bitmap = new Bitmap(SourcePaths.Current.BaseDirectory + pictureList[i].ThumbPath))
                         {
                             rawData = ImageHelper.ImageToRawData(bitmap);
                         }
@@ -115,7 +115,7 @@ namespace client
                         }
 
                         //发送成功放入未保存完成队列统计
-                        SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i] = picturelist[i];
+                        SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i] = pictureList[i];
 
                         index++;
                         percent = (int)((double)index / total * 100);

@@ -99,12 +99,12 @@ namespace client
                 {
                     minute = "0" + minute;
                 }
-                ComboBoxItem comboBoxItemAnother = new ComboBoxItem() { Content = minute };
+                ComboBoxItem comboBoxMinuteItem = new ComboBoxItem() { Content = minute };
                 // Minutes and seconds need separate items because a ComboBoxItem can only belong
                 // to one ComboBox.
-                ComboBoxItem comboBoxItemAnother_2 = new ComboBoxItem() { Content = minute };
-                comboBoxMinuteItems.Add(comboBoxItemAnother);
-                comboBoxSecondItems.Add(comboBoxItemAnother_2);
+                ComboBoxItem comboBoxSecondItem = new ComboBoxItem() { Content = minute };
+                comboBoxMinuteItems.Add(comboBoxMinuteItem);
+                comboBoxSecondItems.Add(comboBoxSecondItem);
             }
         }
 
@@ -117,7 +117,7 @@ namespace client
         /// 设置日期的集合（只包含天）
         /// </summary>
         /// <param name="lastDay">最后一天</param>
-        private void setComboBoxDayItems(int lastDay)
+        private void SetComboBoxDayItems(int lastDay)
         {
             //清除原来的集合
             comboBoxDayItems.Clear();
@@ -175,20 +175,20 @@ namespace client
                 case 8:
                 case 10:
                 case 12:
-                    setComboBoxDayItems(31);
+                    SetComboBoxDayItems(31);
                     break;
                 case 4:
                 case 6:
                 case 9:
                 case 11:
-                    setComboBoxDayItems(30);
+                    SetComboBoxDayItems(30);
                     break;
                 case 2:
                     // The year is taken from the index, which relies on the year list holding one
                     // item per year from YEAR_START upward. For example, index 24 gives 2024, a
                     // leap year, so the list gets 29 days.
                     int lastDay = DateTime.IsLeapYear(ComboBox_Year.SelectedIndex + YEAR_START) ? 29 : 28;
-                    setComboBoxDayItems(lastDay);
+                    SetComboBoxDayItems(lastDay);
                     break;
             }
 
@@ -210,7 +210,7 @@ namespace client
             if (ComboBox_Month.SelectedIndex == 1)
             {
                 int lastDay = DateTime.IsLeapYear(selectedYear) ? 29 : 28;
-                setComboBoxDayItems(lastDay);
+                SetComboBoxDayItems(lastDay);
                 //设置天数集合时，有可能数据发生改变导致自动缩短天数集合，此时当前的选择项应该进行改变
                 ComboBox_Day.SelectedIndex = 0;
             }

@@ -70,8 +70,8 @@ namespace client {
 		}
 
 		private void UpdateRom (string fileName, bool confirmBeforeUpdate) {
-			byte[] rombytes = System.IO.File.ReadAllBytes (fileName);
-			if (IsRomFileInvalid (rombytes)) {
+			byte[] romBytes = System.IO.File.ReadAllBytes (fileName);
+			if (IsRomFileInvalid (romBytes)) {
 				MessageWindow.Show ((string)this.FindResource ("Message_ROM_File_Invalid"));
 				return;
 			}
@@ -91,7 +91,7 @@ namespace client {
 
 
 			if (result.HasValue && result == true) {
-				ROMUpdateWindow romUpdateWindow = new ROMUpdateWindow (rombytes,recoveryMode);
+				ROMUpdateWindow romUpdateWindow = new ROMUpdateWindow (romBytes,recoveryMode);
 				recoveryMode = false;
 				romUpdateWindow.Closed += UpdateWindow_Closed;
 				romUpdateWindow.ShowDialog ();
@@ -141,10 +141,10 @@ namespace client {
 		}
 
 		private void backgroundWorker_DoWork (object sender, DoWorkEventArgs e) {
-			string deviceName;
+			string uid;
 			byte screenSaverMode;
 			byte backgroundOrder;
-			e.Result = SoltezaDeviceColorScreen.CurrentDevice.RequestSysInfo (false, out version, out deviceName, out screenSaverMode, out backgroundOrder);
+			e.Result = SoltezaDeviceColorScreen.CurrentDevice.RequestSysInfo (false, out version, out uid, out screenSaverMode, out backgroundOrder);
 			if ((bool)e.Result) {
 				SoltezaDeviceColorScreenPictures.Current.screenSaverMode = screenSaverMode;
 				SoltezaDeviceColorScreenPictures.Current.backgroundOrder = backgroundOrder;

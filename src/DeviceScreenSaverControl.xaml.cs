@@ -52,12 +52,12 @@ namespace client
                 RadioButton_Background.IsChecked = true;
                 for (var i = 0; i < WrapPanel_Thumbs.Children.Count; i++)
                 {
-                    var curbutton = WrapPanel_Thumbs.Children[i] as RadioButton;
+                    var radioButton = WrapPanel_Thumbs.Children[i] as RadioButton;
                     // Thumbs with no data are skipped, so the slot is matched by name, not by
                     // panel index.
-                    if (curbutton.Name == "Thumb_" + SoltezaDeviceColorScreenPictures.Current.backgroundOrder)
+                    if (radioButton.Name == "Thumb_" + SoltezaDeviceColorScreenPictures.Current.backgroundOrder)
                     {
-                        curbutton.IsChecked = true;
+                        radioButton.IsChecked = true;
                     }
                 }
             }
@@ -75,15 +75,15 @@ namespace client
             WrapPanel_Control.Visibility = Visibility.Hidden;
             for (var i = 0; i < 9; i++)
             {
-                var ThumbData = SoltezaDeviceColorScreenPictures.Current.ThumbDataArray[i];
-                if (ThumbData != null)
+                var thumbData = SoltezaDeviceColorScreenPictures.Current.ThumbDataArray[i];
+                if (thumbData != null)
                 {
                     BitmapImage thumbImage;
-                    using (var bmp = ImageHelper.RawDataToBitmap(64, 64, System.Drawing.Imaging.PixelFormat.Format24bppRgb, ThumbData))
+                    using (var bitmap = ImageHelper.RawDataToBitmap(64, 64, System.Drawing.Imaging.PixelFormat.Format24bppRgb, thumbData))
                     {
-                        thumbImage = ImageHelper.BitmapToBitmapImage(bmp);
+                        thumbImage = ImageHelper.BitmapToBitmapImage(bitmap);
                     }
-                    var radiobutton = new RadioButton
+                    var radioButton = new RadioButton
                     {
                         Content = new Image
                         {
@@ -95,9 +95,9 @@ namespace client
                     };
                     // Lays out three thumbs per row: no left gap on the first column and no top
                     // gap on the first row, with 13 px elsewhere.
-                    var m = i % 3;
+                    var column = i % 3;
                     var marginThickness = new Thickness();
-                    if (m == 0)
+                    if (column == 0)
                     {
                         if (i > 0)
                             marginThickness = new Thickness(0, 13, 0, 0);
@@ -111,18 +111,18 @@ namespace client
                         else
                             marginThickness = new Thickness(13, 0, 0, 0);
                     }
-                    radiobutton.Margin = marginThickness;
+                    radioButton.Margin = marginThickness;
                     if (SoltezaDeviceColorScreenPictures.Current.screenSaverMode == 1
                         && SoltezaDeviceColorScreenPictures.Current.backgroundOrder == i + 1)
                     {
-                        radiobutton.IsChecked = true;
+                        radioButton.IsChecked = true;
                     }
 
                     // Attached after IsChecked is set so the initial selection does not raise the
                     // handler.
-                    radiobutton.Checked += RadioButton_Thumb_Checked;
+                    radioButton.Checked += RadioButton_Thumb_Checked;
 
-                    WrapPanel_Thumbs.Children.Add(radiobutton);
+                    WrapPanel_Thumbs.Children.Add(radioButton);
                 }
             }
         }
@@ -145,18 +145,18 @@ namespace client
             ScreenSaverMode = 0;
             for (var i = 0; i < WrapPanel_Thumbs.Children.Count; i++)
             {
-                var curbutton = WrapPanel_Thumbs.Children[i] as RadioButton;
-                curbutton.IsChecked = false;
+                var radioButton = WrapPanel_Thumbs.Children[i] as RadioButton;
+                radioButton.IsChecked = false;
             }
         }
 
         private void RadioButton_Thumb_Checked(object sender, RoutedEventArgs e)
         {
-            var radio = sender as RadioButton;
+            var radioButton = sender as RadioButton;
             WrapPanel_Control.Visibility = Visibility.Visible;
             ScreenSaverMode = 1;
-            var tmp_str_list = radio.Name.Split('_');
-            backgroundIndex = byte.Parse(tmp_str_list[1]);
+            var nameParts = radioButton.Name.Split('_');
+            backgroundIndex = byte.Parse(nameParts[1]);
             // Keeps the mode radio in step so the clock option is unchecked within its group.
             RadioButton_Background.IsChecked = true;
         }
@@ -200,10 +200,10 @@ namespace client
             {
                 // The panel holds only thumbs with data, and none yet while Loaded runs; with no
                 // thumb for the slot nothing is checked.
-                var target_radio = FindThumb(backgroundIndex);
-                if (target_radio != null)
+                var thumb = FindThumb(backgroundIndex);
+                if (thumb != null)
                 {
-                    target_radio.IsChecked = true;
+                    thumb.IsChecked = true;
                 }
             }
         }
@@ -215,17 +215,17 @@ namespace client
             {
                 for (var i = 0; i < SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList.Count; i++)
                 {
-                    var shadow = SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i];
+                    var picture = SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i];
                     // Entry i is slot i + 1; a slot that got no thumb on load is passed over.
-                    var curbutton = FindThumb(i + 1);
+                    var thumb = FindThumb(i + 1);
 
-                    if (shadow != null && curbutton != null)
+                    if (picture != null && thumb != null)
                     {
                         var bitmap = new BitmapImage();
                         bitmap.BeginInit();
-                        bitmap.UriSource = new Uri(SourcePaths.Current.BaseDirectory + shadow.ThumbPath, UriKind.RelativeOrAbsolute);
+                        bitmap.UriSource = new Uri(SourcePaths.Current.BaseDirectory + picture.ThumbPath, UriKind.RelativeOrAbsolute);
                         bitmap.EndInit();
-                        curbutton.Content = new Image
+                        thumb.Content = new Image
                         {
                             Source = bitmap
                         };

@@ -84,7 +84,7 @@ namespace client
                     {
                         thumbImage = ImageHelper.BitmapToBitmapImage(bitmap);
                     }
-                    RadioButton rb = new RadioButton()
+                    RadioButton radioButton = new RadioButton()
                     {
                         Content = new Image() { Source = thumbImage },
                         GroupName = "RadioGroupThumb",
@@ -93,16 +93,16 @@ namespace client
                     };
                     // Lays the thumbs out three to a row: the first in each row gets no left gap,
                     // rows after the first get an 11 top gap; e.g. i=4 gets (13,11,0,0).
-                    rb.Margin = (i % 3 == 0) ? ((i > 0) ? new Thickness(0, 11, 0, 0) : new Thickness(0)) : ((i > 2) ? new Thickness(13, 11, 0, 0) : new Thickness(13, 0, 0, 0));
+                    radioButton.Margin = (i % 3 == 0) ? ((i > 0) ? new Thickness(0, 11, 0, 0) : new Thickness(0)) : ((i > 2) ? new Thickness(13, 11, 0, 0) : new Thickness(13, 0, 0, 0));
                     if (SoltezaDeviceColorScreenPictures.Current.screenSaverMode == 1)
                     {
                         if (SoltezaDeviceColorScreenPictures.Current.backgroundOrder == (i + 1))
                         {
-                            rb.IsChecked = true;
+                            radioButton.IsChecked = true;
                         }
                     }
-                    rb.Checked += RadioButton_Thumb_Checked;
-                    this.WrapPanel_Thumbs.Children.Add(rb);
+                    radioButton.Checked += RadioButton_Thumb_Checked;
+                    this.WrapPanel_Thumbs.Children.Add(radioButton);
                 }
             }
         }
@@ -132,14 +132,14 @@ namespace client
 
         private void RadioButton_Thumb_Checked(object sender, RoutedEventArgs e)
         {
-            RadioButton currSender = sender as RadioButton;
+            RadioButton radioButton = sender as RadioButton;
             WrapPanel_Control.Visibility = Visibility.Visible;
             ScreenSaverMode = 1;
             //获取背景index
-            string[] temp = currSender.Name.Split(new char[] { '_' });
+            string[] nameParts = radioButton.Name.Split(new char[] { '_' });
             // Names are "Thumb_N" with N from 1 to 9, so the part after '_' is the 1-based slot,
             // e.g. "Thumb_4" gives 4.
-            backgroundIndex = byte.Parse(temp[1]);
+            backgroundIndex = byte.Parse(nameParts[1]);
             // Checking the mode button here raises RadioButton_Background_Checked, which re-checks
             // the thumb at backgroundIndex, i.e. this same one.
             RadioButton_Background.IsChecked = true;
@@ -198,17 +198,17 @@ namespace client
                 // on load.
                 for (int i = 0; i < SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList.Count; i++)
                 {
-                    RadioButton currRB = FindThumb(i + 1);
-                    if (SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i] != null && currRB != null)
+                    RadioButton thumb = FindThumb(i + 1);
+                    if (SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i] != null && thumb != null)
                     {
                         //每次显示时重新加载最近一次上传完成的缩略图
-                        BitmapImage temp = new BitmapImage();
-                        temp.BeginInit();
+                        BitmapImage thumbImage = new BitmapImage();
+                        thumbImage.BeginInit();
                         // The thumb path is stored relative to BaseDirectory; joining by plain
                         // string needs ThumbPath to carry no leading separator mismatch.
-                        temp.UriSource = new Uri(SourcePaths.Current.BaseDirectory + SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i].ThumbPath, UriKind.RelativeOrAbsolute);
-                        temp.EndInit();
-                        currRB.Content = new Image() { Source = temp };
+                        thumbImage.UriSource = new Uri(SourcePaths.Current.BaseDirectory + SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i].ThumbPath, UriKind.RelativeOrAbsolute);
+                        thumbImage.EndInit();
+                        thumb.Content = new Image() { Source = thumbImage };
                     }
                 }
             }

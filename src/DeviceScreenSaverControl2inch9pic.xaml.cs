@@ -95,14 +95,14 @@ namespace client
                 if (thumbData != null)
                 {
                     // Each thumbnail is raw 64x64 24-bit RGB data.
-                    BitmapImage BMI;
-                    using (System.Drawing.Bitmap BMP = ImageHelper.RawDataToBitmap(64, 64, System.Drawing.Imaging.PixelFormat.Format24bppRgb, thumbData))
+                    BitmapImage thumbImage;
+                    using (System.Drawing.Bitmap bitmap = ImageHelper.RawDataToBitmap(64, 64, System.Drawing.Imaging.PixelFormat.Format24bppRgb, thumbData))
                     {
-                        BMI = ImageHelper.BitmapToBitmapImage(BMP);
+                        thumbImage = ImageHelper.BitmapToBitmapImage(bitmap);
                     }
 
                     RadioButton radioButton = new RadioButton();
-                    radioButton.Content = new System.Windows.Controls.Image { Source = BMI };
+                    radioButton.Content = new System.Windows.Controls.Image { Source = thumbImage };
                     radioButton.GroupName = "RadioGroupThumb";
                     radioButton.Style = FindResource("RadioButtonThumb") as Style;
                     // The 1-based slot number is kept in the name and parsed back in
@@ -178,8 +178,8 @@ namespace client
 
             WrapPanel_Control.Visibility = Visibility.Visible;
             ScreenSaverMode = 1;
-            string[] str = radioButton.Name.Split(new char[] { '_' });
-            backgroundIndex = Byte.Parse(str[1]);
+            string[] nameParts = radioButton.Name.Split(new char[] { '_' });
+            backgroundIndex = Byte.Parse(nameParts[1]);
             // Picking a thumbnail also switches the mode button to Background, so the two groups
             // stay in agreement.
             RadioButton_Background.IsChecked = true;
@@ -240,12 +240,12 @@ namespace client
                     RadioButton radioButton = FindThumb(i + 1);
                     if (SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i] != null && radioButton != null)
                     {
-                        BitmapImage BMI = new BitmapImage();
-                        BMI.BeginInit();
-                        BMI.UriSource = new Uri(SourcePaths.Current.BaseDirectory + SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i].ThumbPath, UriKind.RelativeOrAbsolute);
-                        BMI.EndInit();
+                        BitmapImage thumbImage = new BitmapImage();
+                        thumbImage.BeginInit();
+                        thumbImage.UriSource = new Uri(SourcePaths.Current.BaseDirectory + SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList[i].ThumbPath, UriKind.RelativeOrAbsolute);
+                        thumbImage.EndInit();
 
-                        radioButton.Content = new System.Windows.Controls.Image { Source = BMI };
+                        radioButton.Content = new System.Windows.Controls.Image { Source = thumbImage };
                     }
                 }
             }

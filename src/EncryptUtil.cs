@@ -69,7 +69,7 @@ namespace client
             int dataLength = data.Length;
             int passwordLength = password.Length;
             int passwordIndex = 0;
-            byte[] enValue = new byte[dataLength];
+            byte[] deValue = new byte[dataLength];
             int count = dataLength % passwordLength > 0 ? (dataLength / passwordLength + 1) * passwordLength : dataLength;
 
             for (int j = 0; j < count; j += passwordLength)
@@ -83,12 +83,12 @@ namespace client
                     }
                     else
                     {
-                        enValue[index] = (byte)(data[index] - password[i]);
+                        deValue[index] = (byte)(data[index] - password[i]);
                     }
                 }
                 passwordIndex++;
             }
-            return enValue;
+            return deValue;
         }
         #endregion
 
