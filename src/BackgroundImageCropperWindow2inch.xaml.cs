@@ -80,8 +80,7 @@ namespace client
             using (MemoryStream bigMs = new MemoryStream())
             {
                 BmpBitmapEncoder bitmapEncoder = new BmpBitmapEncoder();
-                var frame = BitmapFrame.Create(big);
-                bitmapEncoder.Frames.Add(frame);
+                bitmapEncoder.Frames.Add(BitmapFrame.Create(big));
                 bitmapEncoder.Save(bigMs);
                 // 写原尺寸文件
                 bigMs.Position = 0;
@@ -119,8 +118,7 @@ namespace client
             using (MemoryStream thumbMs = new MemoryStream())
             {
                 BmpBitmapEncoder thumbEncoder = new BmpBitmapEncoder();
-                var thumbframe = BitmapFrame.Create(thumbBitmap);
-                thumbEncoder.Frames.Add(thumbframe);
+                thumbEncoder.Frames.Add(BitmapFrame.Create(thumbBitmap));
                 thumbEncoder.Save(thumbMs);
                 // 写缩略图文件
                 thumbMs.Position = 0;

@@ -94,9 +94,9 @@ namespace client
             // picture was added, and always ends on the last page.
             ClearRadioGroup();
             currPictures.RefreshTotal();
-            currPictures.SelectPage((int)currPictures.TotalPage);
-            PagerControl_Picture.Total = (int)currPictures.TotalPage;
-            PagerControl_Picture.Curr = (int)currPictures.TotalPage;
+            currPictures.SelectPage(currPictures.TotalPage);
+            PagerControl_Picture.Total = currPictures.TotalPage;
+            PagerControl_Picture.Curr = currPictures.TotalPage;
         }
         /// <summary>
         /// 选中分页
@@ -109,8 +109,8 @@ namespace client
             // now showing another picture.
             ClearRadioGroup();
             SelectPageEventArgs args = e as SelectPageEventArgs;
-            currPictures.SelectPage((int)args.Page);
-            PagerControl_Picture.Curr = (int)args.Page;
+            currPictures.SelectPage(args.Page);
+            PagerControl_Picture.Curr = args.Page;
         }
         /// <summary>
         /// 清空背景图选中项
@@ -172,10 +172,10 @@ namespace client
             currPictures.RefreshTotal();
             // Keeps the current page unless it no longer exists; on page 3 of 3, removing that
             // page's only picture moves to page 2.
-            long curr = PagerControl_Picture.Curr > currPictures.TotalPage ? currPictures.TotalPage : PagerControl_Picture.Curr;
-            currPictures.SelectPage((int)curr);
-            PagerControl_Picture.Total = (int)currPictures.TotalPage;
-            PagerControl_Picture.Curr = (int)curr;
+            int curr = PagerControl_Picture.Curr > currPictures.TotalPage ? currPictures.TotalPage : PagerControl_Picture.Curr;
+            currPictures.SelectPage(curr);
+            PagerControl_Picture.Total = currPictures.TotalPage;
+            PagerControl_Picture.Curr = curr;
         }
     }
 }

@@ -48,8 +48,6 @@ namespace client
         /// <param name="e"></param>
         private void backgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            BackgroundWorker backgroundWorker = sender as BackgroundWorker;
-
             int total = 0;
             int index = 0;
             int percent = 0;

@@ -96,7 +96,7 @@ namespace client
                     // Lays out three thumbs per row: no left gap on the first column and no top
                     // gap on the first row, with 13 px elsewhere.
                     var column = i % 3;
-                    var marginThickness = new Thickness();
+                    Thickness marginThickness;
                     if (column == 0)
                     {
                         if (i > 0)
@@ -210,7 +210,6 @@ namespace client
 
         private void UserControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            var new_value = (bool)e.NewValue;
             if (this.IsVisible)
             {
                 for (var i = 0; i < SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList.Count; i++)

@@ -191,7 +191,6 @@ namespace client
 
         private void UserControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            bool actualValue = (bool)e.NewValue;
             if (this.IsVisible)
             {
                 // Each non-null entry refreshes the button of its slot i + 1, if that slot got one

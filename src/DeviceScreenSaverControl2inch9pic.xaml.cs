@@ -218,7 +218,7 @@ namespace client
         {
             // The visibility check keeps initial loading from selecting a thumbnail that is not
             // shown yet. The thumbnail is found by its slot's name; with none, nothing is checked.
-            if (this.IsVisible == true)
+            if (this.IsVisible)
             {
                 RadioButton radioButton = FindThumb(backgroundIndex);
                 if (radioButton != null)
@@ -232,7 +232,7 @@ namespace client
         {
             // Each time the control becomes visible, the thumbnails are reloaded from the last
             // applied pictures so they reflect backgrounds changed in the other control.
-            if (this.IsVisible == true)
+            if (this.IsVisible)
             {
                 for (int i = 0; i < SoltezaDeviceColorScreenPictures.Current.lastUpdateCompletedList.Count; i++)
                 {

@@ -43,9 +43,7 @@ namespace client
         /// <param name="e"></param>
         private void WebClient_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
-            double p2 = double.Parse(e.BytesReceived.ToString());
-            double p3 = double.Parse(e.TotalBytesToReceive.ToString());
-            this.ProgressBar_Download.Value = (int)(p2 / p3 * 100);
+            this.ProgressBar_Download.Value = (int)((double)e.BytesReceived / e.TotalBytesToReceive * 100);
         }
 
         private static string PROTOCOL = "https://";
