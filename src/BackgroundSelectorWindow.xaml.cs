@@ -122,7 +122,7 @@ namespace client
             for (int i = 1; i <= 9; ++i)
             {
                 PictureSelectButtonControl control = (WrapPanel_Pictures.Children[i] as PictureSelectButtonControl);
-                control.Button.IsChecked = false;
+                control.RadioButton_Thumb.IsChecked = false;
             }
         }
         /// <summary>

@@ -122,7 +122,7 @@ namespace client
             for (int i = 1; i <= 9; ++i)
             {
                 PictureSelectButtonControl2inch control = (WrapPanel_Pictures.Children[i] as PictureSelectButtonControl2inch);
-                control.Button.IsChecked = false;
+                control.RadioButton_Thumb.IsChecked = false;
             }
         }
         /// <summary>

@@ -46,7 +46,7 @@ namespace client
             control.Grid_Slot.Visibility = Visibility.Visible;
         }
 
-        private void Button_Checked(object sender, RoutedEventArgs e)
+        private void RadioButton_Thumb_Checked(object sender, RoutedEventArgs e)
         {
             Checked?.Invoke(this, e);
         }
